@@ -1,0 +1,40 @@
+namespace DiscMounter.Tests
+{
+    using System;
+    using System.Linq;
+    using System.Windows.Forms;
+
+    /// <summary>
+    /// Drives the forms as a user would: controls are found by their Name, and a dialog that
+    /// blocks the test is handled from a timer on the UI thread.
+    /// </summary>
+    internal static class Ui
+    {
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        /// <summary>
+        /// Runs <paramref name="action"/> once on the first open form that <paramref name="match"/>
+        /// picks, while <paramref name="blocking"/> (which opens that form modally) runs.
+        /// </summary>
+        public static void WhileOpen(Func<Form, bool> match, Action<Form> action, Action blocking)
+        {
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(match);
+                    if (form != null)
+                    {
+                        timer.Stop();
+                        action(form);
+                    }
+                };
+                timer.Start();
+                blocking();
+            }
+        }
+    }
+}
