@@ -1,12 +1,18 @@
 namespace DiscMounter
 {
     using System;
+    using System.Collections.Generic;
+    using System.Collections.Specialized;
     using System.ComponentModel;
     using System.Drawing;
+    using System.IO;
+    using System.Linq;
     using System.Windows.Forms;
+    using IWshRuntimeLibrary;
 
     /// <summary>
-    /// DiscMounter's main window and its tray icon. Minimizing hides the window to the tray.
+    /// DiscMounter's main window and its tray icon. It mounts the watched drives onto the desktop
+    /// and lists them; minimizing hides the window to the tray.
     /// </summary>
     public class Form1 : Form
     {
@@ -17,6 +23,11 @@ namespace DiscMounter
         private ToolStripMenuItem exit_ToolStripMenuItem;
         private Button preferences_Button;
         private Button exit_Button;
+        private ListView drives_ListView;
+        private ColumnHeader drive_ColumnHeader;
+        private ColumnHeader type_ColumnHeader;
+        private ColumnHeader shortcut_ColumnHeader;
+        private Timer mount_Timer;
 
         protected override void Dispose(bool disposing)
         {
@@ -37,6 +48,11 @@ namespace DiscMounter
             this.exit_ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.preferences_Button = new System.Windows.Forms.Button();
             this.exit_Button = new System.Windows.Forms.Button();
+            this.drives_ListView = new System.Windows.Forms.ListView();
+            this.drive_ColumnHeader = new System.Windows.Forms.ColumnHeader();
+            this.type_ColumnHeader = new System.Windows.Forms.ColumnHeader();
+            this.shortcut_ColumnHeader = new System.Windows.Forms.ColumnHeader();
+            this.mount_Timer = new System.Windows.Forms.Timer(this.components);
             this.contextMenuStrip1.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -92,6 +108,44 @@ namespace DiscMounter
             this.exit_Button.UseVisualStyleBackColor = true;
             this.exit_Button.Click += new System.EventHandler(this.exit_Button_Click);
             // 
+            // drives_ListView
+            // 
+            this.drives_ListView.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+                        | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.drives_ListView.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
+            this.drive_ColumnHeader,
+            this.type_ColumnHeader,
+            this.shortcut_ColumnHeader});
+            this.drives_ListView.FullRowSelect = true;
+            this.drives_ListView.Location = new System.Drawing.Point(12, 12);
+            this.drives_ListView.Name = "drives_ListView";
+            this.drives_ListView.Size = new System.Drawing.Size(310, 200);
+            this.drives_ListView.TabIndex = 0;
+            this.drives_ListView.UseCompatibleStateImageBehavior = false;
+            this.drives_ListView.View = System.Windows.Forms.View.Details;
+            // 
+            // drive_ColumnHeader
+            // 
+            this.drive_ColumnHeader.Text = "Drive";
+            this.drive_ColumnHeader.Width = 70;
+            // 
+            // type_ColumnHeader
+            // 
+            this.type_ColumnHeader.Text = "Type";
+            this.type_ColumnHeader.Width = 70;
+            // 
+            // shortcut_ColumnHeader
+            // 
+            this.shortcut_ColumnHeader.Text = "Shortcut";
+            this.shortcut_ColumnHeader.Width = 160;
+            // 
+            // mount_Timer
+            // 
+            this.mount_Timer.Enabled = true;
+            this.mount_Timer.Interval = 2000;
+            this.mount_Timer.Tick += new System.EventHandler(this.mount_Timer_Tick);
+            // 
             // Form1
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
@@ -99,10 +153,12 @@ namespace DiscMounter
             this.ClientSize = new System.Drawing.Size(334, 260);
             this.Controls.Add(this.preferences_Button);
             this.Controls.Add(this.exit_Button);
+            this.Controls.Add(this.drives_ListView);
             this.Font = new System.Drawing.Font("Segoe UI", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "Form1";
             this.Text = "DiscMounter";
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Form1_FormClosed);
             this.Resize += new System.EventHandler(this.Form1_Resize);
             this.contextMenuStrip1.ResumeLayout(false);
             this.ResumeLayout(false);
@@ -112,6 +168,7 @@ namespace DiscMounter
         public Form1()
         {
             this.InitializeComponent();
+            this.CheckDrives();
         }
 
         /// <summary>
@@ -149,11 +206,160 @@ namespace DiscMounter
             {
                 preferences.ShowDialog();
             }
+            this.CheckDrives();
         }
 
         private void exit_Button_Click(object sender, EventArgs e)
         {
             this.Close();
+        }
+
+        /// <summary>
+        /// With CleanUpShortcuts on, every shortcut that DiscMounter made is deleted at exit.
+        /// </summary>
+        private void Form1_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            if (DiscMounter.Properties.Settings.Default.CleanUpShortcuts)
+            {
+                this.UnmountDrives(new string[0]);
+            }
+        }
+
+        private void mount_Timer_Tick(object sender, EventArgs e)
+        {
+            this.CheckDrives();
+        }
+
+        /// <summary>
+        /// Mounts each watched drive that is ready and not mounted yet, and unmounts each mounted
+        /// drive that has gone, is no longer ready or is no longer watched. An error with one drive
+        /// is logged and the others go on.
+        /// </summary>
+        private void CheckDrives()
+        {
+            List<string> watched = new List<string>();
+            bool mountedNew = false;
+            foreach (DriveInfo drive in DriveInfo.GetDrives())
+            {
+                try
+                {
+                    if (this.IsWatched(drive))
+                    {
+                        watched.Add(drive.Name);
+                        if (!this.drives_ListView.Items.ContainsKey(drive.Name))
+                        {
+                            this.MountDrive(drive);
+                            mountedNew = true;
+                        }
+                    }
+                }
+                catch (Exception error)
+                {
+                    JalnoBex.ErrorReporter.LogError(error.ToString());
+                }
+            }
+
+            this.UnmountDrives(watched);
+
+            if (mountedNew && DiscMounter.Properties.Settings.Default.SetIconsToRight)
+            {
+                try
+                {
+                    StringCollection targets = new StringCollection();
+                    foreach (ListViewItem item in this.drives_ListView.Items)
+                    {
+                        targets.Add(item.Name);
+                    }
+                    new SaveDesktopIcons().MoveIconsToRight(targets);
+                }
+                catch (Exception error)
+                {
+                    // Moving icons needs the Windows desktop; without it the drives stay mounted.
+                    JalnoBex.ErrorReporter.LogError(error.ToString());
+                }
+            }
+        }
+
+        /// <summary>
+        /// The floppy drive is passed over before it is asked whether it is ready, which would
+        /// make an empty floppy drive spin.
+        /// </summary>
+        private bool IsWatched(DriveInfo drive)
+        {
+            if (DiscMounter.Properties.Settings.Default.IgnoreFloppy && drive.Name == DiscMounter.Properties.Settings.Default.FloppyLetter)
+            {
+                return false;
+            }
+
+            bool watched = false;
+            switch (drive.DriveType)
+            {
+                case DriveType.Fixed:
+                    watched = DiscMounter.Properties.Settings.Default.CheckFixed;
+                    break;
+                case DriveType.Removable:
+                    watched = DiscMounter.Properties.Settings.Default.CheckRemovable;
+                    break;
+                case DriveType.Network:
+                    watched = DiscMounter.Properties.Settings.Default.CheckNetwork;
+                    break;
+                case DriveType.CDRom:
+                    watched = DiscMounter.Properties.Settings.Default.CheckOptical;
+                    break;
+                case DriveType.Ram:
+                    watched = DiscMounter.Properties.Settings.Default.CheckRam;
+                    break;
+            }
+            return watched && drive.IsReady;
+        }
+
+        /// <summary>
+        /// Puts a shortcut to the drive's root on the desktop, named after the drive's label and
+        /// name without the characters that cannot stand in a file name, e.g. "DATA (E).lnk".
+        /// </summary>
+        private void MountDrive(DriveInfo drive)
+        {
+            string name = drive.VolumeLabel + " (" + drive.Name + ")";
+            foreach (char invalid in Path.GetInvalidFileNameChars())
+            {
+                name = name.Replace(invalid.ToString(), "");
+            }
+            string desktop = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
+
+            IWshShell_Class shell = new IWshShell_ClassClass();
+            WshShortcut shortcut = (WshShortcut)shell.CreateShortcut(Path.Combine(desktop, name + ".lnk"));
+
+            shortcut.Description = "Drive mounted by DiscMounter.";
+            shortcut.TargetPath = drive.Name;
+            shortcut.WorkingDirectory = drive.Name;
+            shortcut.Arguments = "";
+            shortcut.Save();
+
+            ListViewItem item = this.drives_ListView.Items.Add(drive.Name, drive.Name, -1);
+            item.SubItems.Add(drive.DriveType.ToString());
+            item.SubItems.Add(Path.Combine(desktop, name + ".lnk"));
+        }
+
+        /// <summary>
+        /// Deletes the shortcut and the row of each mounted drive whose name is not kept.
+        /// </summary>
+        private void UnmountDrives(ICollection<string> keep)
+        {
+            foreach (ListViewItem item in this.drives_ListView.Items.Cast<ListViewItem>().ToList())
+            {
+                if (!keep.Contains(item.Name))
+                {
+                    try
+                    {
+                        File.Delete(item.SubItems[2].Text);
+                        item.Remove();
+                    }
+                    catch (Exception error)
+                    {
+                        JalnoBex.ErrorReporter.LogError(error.ToString());
+                    }
+                }
+            }
         }
     }
 }

@@ -159,6 +159,7 @@ namespace DiscMounter
         #region Virables
         private const UInt32 LVM_FIRST = 0x1000;
         private const UInt32 LVM_GETITEMCOUNT = LVM_FIRST + 4;
+        private const UInt32 LVM_SETITEMPOSITION = LVM_FIRST + 15;
         private const UInt32 LVM_GETITEMPOSITION = LVM_FIRST + 16;
         private const UInt32 LVM_GETITEMW = LVM_FIRST + 75;
         private const UInt32 PROCESS_VM_OPERATION = 0x0008;
@@ -407,6 +408,43 @@ namespace DiscMounter
             Icon lReturnIcon = (Icon)UnmanagedIcon.Clone();
             DestroyIcon(UnmanagedIcon.Handle);
             return lReturnIcon;
+        }
+
+        /// <summary>
+        /// Moves the desktop icons whose shortcut target is one of lTargets into one column at the
+        /// right edge of the primary screen's working area, from its top down.
+        /// </summary>
+        public void MoveIconsToRight(StringCollection lTargets)
+        {
+            IntPtr lViewHandle = GetDesktopHandle();
+            Rectangle lWorkingRectangle = Screen.PrimaryScreen.WorkingArea;
+            Size lSpacing = SystemInformation.IconSpacingSize;
+            Int32 lX = lWorkingRectangle.Width - lSpacing.Width;
+            Int32 lY = 0;
+
+            // The list view's coordinates start at the screen's corner, so a taskbar on the left
+            // or top edge shifts the column by its size.
+            Int32 lTaskbarPosition = this.GetTaskbarPosition();
+            if (lTaskbarPosition == 1)
+            {
+                lX += this.GetTaskbarDifference();
+            }
+            else if (lTaskbarPosition == 2)
+            {
+                lY += this.GetTaskbarDifference();
+            }
+
+            foreach (String lIcon in GetDesktopIconPositions())
+            {
+                // Lines are "index,name,target,x,y"; the target is counted from the end, since a
+                // name may hold a comma.
+                String[] lFields = lIcon.Split(',');
+                if (lTargets.Contains(lFields[lFields.Length - 3]))
+                {
+                    SendMessage(lViewHandle, LVM_SETITEMPOSITION, Int32.Parse(lFields[0]), lX | (lY << 16));
+                    lY += lSpacing.Height;
+                }
+            }
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ namespace DiscMounter.Tests
     using System;
     using System.IO;
     using System.Linq;
-    using System.Text.RegularExpressions;
     using System.Windows.Forms;
     using DiscMounter.Properties;
     using Microsoft.Win32;
@@ -123,8 +122,7 @@ namespace DiscMounter.Tests
         public void FailedApplyShowsItsMessageLogsOnceAndKeepsTheOldSettings()
         {
             Registry.CurrentUser.DeleteSubKeyTree(RunKey, false);
-            Regex entry = new Regex(@"^\d{1,2}:\d{2}(\s?[AP]M)?: ", RegexOptions.Multiline);
-            int before = File.Exists("ErrorReport.txt") ? entry.Matches(File.ReadAllText("ErrorReport.txt")).Count : 0;
+            int before = Ui.LoggedErrors();
             Preferences preferences = Open();
             Ui.Find<CheckBox>(preferences, "fixed_CheckBox").Checked = true;
             string caption = null;
@@ -139,7 +137,7 @@ namespace DiscMounter.Tests
             }
 
             Assert.Equal("DiscMounter", caption);
-            Assert.Equal(before + 1, entry.Matches(File.ReadAllText("ErrorReport.txt")).Count);
+            Assert.Equal(before + 1, Ui.LoggedErrors());
             Assert.Contains("NullReferenceException", File.ReadAllText("ErrorReport.txt"));
             Assert.False(Settings.Default.CheckFixed);
             Settings.Default.Reload();

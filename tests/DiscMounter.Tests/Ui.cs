@@ -1,7 +1,9 @@
 namespace DiscMounter.Tests
 {
     using System;
+    using System.IO;
     using System.Linq;
+    using System.Text.RegularExpressions;
     using System.Windows.Forms;
 
     /// <summary>
@@ -13,6 +15,14 @@ namespace DiscMounter.Tests
         public static T Find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        /// <summary>
+        /// Counts the entries in ErrorReport.txt, each of which starts with its time.
+        /// </summary>
+        public static int LoggedErrors()
+        {
+            return File.Exists("ErrorReport.txt") ? Regex.Matches(File.ReadAllText("ErrorReport.txt"), @"^\d{1,2}:\d{2}(\s?[AP]M)?: ", RegexOptions.Multiline).Count : 0;
         }
 
         /// <summary>
