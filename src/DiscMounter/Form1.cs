@@ -7,6 +7,7 @@ namespace DiscMounter
     using System.Drawing;
     using System.IO;
     using System.Linq;
+    using System.Net;
     using System.Windows.Forms;
     using IWshRuntimeLibrary;
 
@@ -315,11 +316,17 @@ namespace DiscMounter
 
         /// <summary>
         /// Puts a shortcut to the drive's root on the desktop, named after the drive's label and
-        /// name without the characters that cannot stand in a file name, e.g. "DATA (E).lnk".
+        /// name without the characters that cannot stand in a file name, e.g. "DATA (E).lnk". With
+        /// GetInfoFromCDDB on, an audio CD's title in CDDB takes the label's place.
         /// </summary>
         private void MountDrive(DriveInfo drive)
         {
-            string name = drive.VolumeLabel + " (" + drive.Name + ")";
+            string label = drive.VolumeLabel;
+            if (DiscMounter.Properties.Settings.Default.GetInfoFromCDDB && drive.DriveType == DriveType.CDRom)
+            {
+                label = this.GetCddbTitle(drive.Name) ?? label;
+            }
+            string name = label + " (" + drive.Name + ")";
             foreach (char invalid in Path.GetInvalidFileNameChars())
             {
                 name = name.Replace(invalid.ToString(), "");
@@ -338,6 +345,65 @@ namespace DiscMounter
             ListViewItem item = this.drives_ListView.Items.Add(drive.Name, drive.Name, -1);
             item.SubItems.Add(drive.DriveType.ToString());
             item.SubItems.Add(Path.Combine(desktop, name + ".lnk"));
+        }
+
+        /// <summary>
+        /// Looks the audio CD in root up in CDDB by its freedb disc ID, from the table of contents
+        /// in its TrackNN.cda files (Int32 first sector at byte 28, length in sectors at byte 32).
+        /// Returns null for a drive without .cda files, and logs a lookup that finds no title.
+        /// </summary>
+        private string GetCddbTitle(string root)
+        {
+            string[] tracks = Directory.GetFiles(root, "*.cda");
+            if (tracks.Length == 0)
+            {
+                return null;
+            }
+            Array.Sort(tracks, StringComparer.OrdinalIgnoreCase);
+
+            try
+            {
+                int[] offsets = new int[tracks.Length];
+                int digits = 0;
+                int leadOut = 0;
+                for (int i = 0; i < tracks.Length; i++)
+                {
+                    byte[] cda = File.ReadAllBytes(tracks[i]);
+                    offsets[i] = BitConverter.ToInt32(cda, 28) + 150;
+                    for (int seconds = offsets[i] / 75; seconds > 0; seconds /= 10)
+                    {
+                        digits += seconds % 10;
+                    }
+                    leadOut = offsets[i] + BitConverter.ToInt32(cda, 32);
+                }
+                int length = (leadOut / 75) - (offsets[0] / 75);
+                string id = (((digits % 255) << 24) | (length << 8) | tracks.Length).ToString("x8");
+
+                string query = DiscMounter.Properties.Settings.Default.CddbServer + "?cmd=cddb+query+" + id + "+" + tracks.Length + "+" + string.Join("+", offsets) + "+" + (leadOut / 75)
+                    + "&hello=" + Environment.UserName + "+" + Environment.MachineName + "+DiscMounter+" + Application.ProductVersion + "&proto=6";
+                string[] reply;
+                using (WebClient client = new WebClient())
+                {
+                    reply = client.DownloadString(query).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                }
+
+                // 200 is "200 <category> <id> <title>"; 210 and 211 list "<category> <id> <title>"
+                // lines, of which the first is taken.
+                if (reply[0].StartsWith("200"))
+                {
+                    return reply[0].Split(new char[] { ' ' }, 4)[3];
+                }
+                if ((reply[0].StartsWith("210") || reply[0].StartsWith("211")) && reply.Length > 1)
+                {
+                    return reply[1].Split(new char[] { ' ' }, 3)[2];
+                }
+                JalnoBex.ErrorReporter.LogError("CDDB has no title for disc " + id + ": " + reply[0]);
+            }
+            catch (Exception error)
+            {
+                JalnoBex.ErrorReporter.LogError(error.ToString());
+            }
+            return null;
         }
 
         /// <summary>

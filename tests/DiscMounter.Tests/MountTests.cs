@@ -13,25 +13,13 @@ namespace DiscMounter.Tests
     /// of the test's own.
     /// </summary>
     [Collection("UI")]
-    public class MountTests : IDisposable
+    public class MountTests : DesktopTests
     {
         private readonly DriveInfo drive = DriveInfo.GetDrives().First(d => d.DriveType == DriveType.Fixed && d.IsReady);
-        private readonly string desktop = Path.Combine(Path.GetTempPath(), "DiscMounter.Tests." + Guid.NewGuid().ToString("N"));
 
         public MountTests()
         {
-            Settings.Default.Reset();
             Settings.Default.CheckFixed = true;
-            Directory.CreateDirectory(this.desktop);
-            Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", this.desktop);
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(this.desktop))
-            {
-                Directory.Delete(this.desktop, true);
-            }
         }
 
         private ListViewItem Row(Form1 form)

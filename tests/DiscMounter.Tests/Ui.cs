@@ -5,6 +5,30 @@ namespace DiscMounter.Tests
     using System.Linq;
     using System.Text.RegularExpressions;
     using System.Windows.Forms;
+    using DiscMounter.Properties;
+
+    /// <summary>
+    /// Starts each test from the default settings, with a desktop folder of its own.
+    /// </summary>
+    public abstract class DesktopTests : IDisposable
+    {
+        protected readonly string desktop = Path.Combine(Path.GetTempPath(), "DiscMounter.Tests." + Guid.NewGuid().ToString("N"));
+
+        protected DesktopTests()
+        {
+            Settings.Default.Reset();
+            Directory.CreateDirectory(this.desktop);
+            Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", this.desktop);
+        }
+
+        public virtual void Dispose()
+        {
+            if (Directory.Exists(this.desktop))
+            {
+                Directory.Delete(this.desktop, true);
+            }
+        }
+    }
 
     /// <summary>
     /// Drives the forms as a user would: controls are found by their Name, and a dialog that

@@ -189,5 +189,14 @@ namespace DiscMounter.Properties {
                 this["GetInfoFromCDDB"] = value;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://gnudb.gnudb.org/~cddb/cddb.cgi")]
+        public string CddbServer {
+            get {
+                return ((string)(this["CddbServer"]));
+            }
+        }
     }
 }
