@@ -93,7 +93,7 @@ namespace DiscMounter.Tests
         {
             string name = this.MountWithServer(reply);
 
-            Assert.Equal("/?cmd=cddb+query+18025803+3+150+15150+35150+602&hello=" + Environment.UserName + "+" + Environment.MachineName + "+DiscMounter+" + Application.ProductVersion + "&proto=6", this.query);
+            Assert.Equal("/?cmd=cddb+query+18025803+3+150+15150+35150+602&hello=" + Environment.UserName + "+" + Environment.MachineName + "+DiscMounter+1.0.0&proto=6", this.query);
             Assert.StartsWith("Example Artist  Example Album (", name);
             Assert.True(File.Exists(Path.Combine(this.desktop, name)));
         }
