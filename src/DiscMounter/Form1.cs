@@ -331,10 +331,10 @@ namespace DiscMounter
             {
                 name = name.Replace(invalid.ToString(), "");
             }
-            string desktop = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
+            string link = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), name + ".lnk");
 
             IWshShell_Class shell = new IWshShell_ClassClass();
-            WshShortcut shortcut = (WshShortcut)shell.CreateShortcut(Path.Combine(desktop, name + ".lnk"));
+            WshShortcut shortcut = (WshShortcut)shell.CreateShortcut(link);
 
             shortcut.Description = "Drive mounted by DiscMounter.";
             shortcut.TargetPath = drive.Name;
@@ -344,7 +344,7 @@ namespace DiscMounter
 
             ListViewItem item = this.drives_ListView.Items.Add(drive.Name, drive.Name, -1);
             item.SubItems.Add(drive.DriveType.ToString());
-            item.SubItems.Add(Path.Combine(desktop, name + ".lnk"));
+            item.SubItems.Add(link);
         }
 
         /// <summary>
