@@ -428,9 +428,9 @@ namespace DiscMounter
         {
             try
             {
-                // Only the start-up method currently selected is written or removed; the other one
-                // is left untouched. When neither radio button is checked, the registry branch
-                // runs.
+                // The start-up method currently selected is written or removed, and the other
+                // one's entry is removed, so the program is not started twice at logon. When
+                // neither radio button is checked, the registry branch runs.
                 if (this.useShortcut_RadioButton.Checked)
                 {
                     string startup = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
@@ -458,6 +458,12 @@ namespace DiscMounter
                             File.Delete(Path.Combine(startup, "DiscMounter.lnk"));
                         }
                     }
+
+                    // A missing Run key holds no entry to remove.
+                    using (RegistryKey run = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+                    {
+                        run?.DeleteValue("DiscMounter", false);
+                    }
                 }
                 else
                 {
@@ -475,6 +481,9 @@ namespace DiscMounter
                         // unticking auto-start is harmless when it was never set.
                         rk.DeleteValue("DiscMounter", false);
                     }
+                    rk.Close();
+
+                    File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Startup), "DiscMounter.lnk"));
                 }
 
                 // Settings are assigned only after the start-up change succeeds. If it throws,

@@ -87,12 +87,27 @@ namespace DiscMounter.Tests
         }
 
         [Fact]
-        public void ApplyWritesAndRemovesTheRunValue()
+        public void ApplyWritesAndRemovesTheRunValueAndSwitchingMethodsKeepsOneEntry()
         {
+            string link = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Startup), "DiscMounter.lnk");
             Preferences preferences = Open();
             Ui.Find<CheckBox>(preferences, "autoStart_CheckBox").Checked = true;
             Ui.Find<Button>(preferences, "apply_Button").PerformClick();
 
+            Assert.Equal(Application.ExecutablePath, Registry.CurrentUser.OpenSubKey(RunKey).GetValue("DiscMounter"));
+
+            preferences = Open();
+            Ui.Find<RadioButton>(preferences, "useShortcut_RadioButton").Checked = true;
+            Ui.Find<Button>(preferences, "apply_Button").PerformClick();
+
+            Assert.True(File.Exists(link));
+            Assert.Null(Registry.CurrentUser.OpenSubKey(RunKey).GetValue("DiscMounter"));
+
+            preferences = Open();
+            Ui.Find<RadioButton>(preferences, "useRegistry_RadioButton").Checked = true;
+            Ui.Find<Button>(preferences, "apply_Button").PerformClick();
+
+            Assert.False(File.Exists(link));
             Assert.Equal(Application.ExecutablePath, Registry.CurrentUser.OpenSubKey(RunKey).GetValue("DiscMounter"));
 
             preferences = Open();
