@@ -122,6 +122,9 @@ namespace DiscMounter
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         public static extern Int32 SendMessage(IntPtr hWnd, UInt32 Msg, Int32 wParam, Int32 lParam);
 
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        public static extern Int32 SendMessage(IntPtr hWnd, UInt32 Msg, Int32 wParam, IntPtr lParam);
+
         [DllImport("user32.dll")]
         private static extern Int32 SetWindowLong(IntPtr hWnd, Int32 nIndex, Int32 dwNewLong);
 
@@ -138,10 +141,10 @@ namespace DiscMounter
         public static extern Boolean CloseHandle(IntPtr handle);
 
         [DllImport("kernel32.dll")]
-        public static extern Boolean WriteProcessMemory(IntPtr hProcess, IntPtr lpBaseAddress, IntPtr lpBuffer, Int32 nSize, ref UInt32 vNumberOfBytesRead);
+        public static extern Boolean WriteProcessMemory(IntPtr hProcess, IntPtr lpBaseAddress, IntPtr lpBuffer, Int32 nSize, ref UIntPtr vNumberOfBytesRead);
 
         [DllImport("kernel32.dll")]
-        public static extern Boolean ReadProcessMemory(IntPtr hProcess, IntPtr lpBaseAddress, IntPtr lpBuffer, Int32 nSize, ref UInt32 vNumberOfBytesRead);
+        public static extern Boolean ReadProcessMemory(IntPtr hProcess, IntPtr lpBaseAddress, IntPtr lpBuffer, Int32 nSize, ref UIntPtr vNumberOfBytesRead);
 
         [DllImport("kernel32.dll")]
         public static extern IntPtr OpenProcess(UInt32 dwDesiredAccess, Boolean bInheritHandle, UInt32 dwProcessId);
@@ -217,8 +220,9 @@ namespace DiscMounter
 
         #region Functions
         /// <summary>
-        /// Returns one "index,name,target,x,y" line per desktop icon whose text contains the base
-        /// name of a file in the user's desktop folder; icons with no match are left out.
+        /// Returns one "index,name,target,x,y" line per desktop icon whose text is the name of a
+        /// file in the user's desktop folder, with or without its extension; icons with no match
+        /// are left out.
         /// </summary>
         public static StringCollection GetDesktopIconPositions()
         {
@@ -236,48 +240,53 @@ namespace DiscMounter
             // and free steps below.
             IntPtr lProcessHandle = OpenProcess(PROCESS_VM_OPERATION | PROCESS_VM_READ | PROCESS_VM_WRITE, false, lProcessId);
             // One 4096-byte page holds an LVITEM at its start followed by the text buffer; the
-            // LVITEM plus 256 bytes fits well within it.
+            // LVITEM plus 512 bytes fits well within it.
             IntPtr lRemoteBuffer = VirtualAllocEx(lProcessHandle, System.IntPtr.Zero, 0x1000, MEM_RESERVE | MEM_COMMIT, PAGE_READWRITE);
 
             try
             {
                 for (Int32 i = 0; i < lIconCount; i++)
                 {
-                    // cchTextMax counts characters but LVM_GETITEMW writes UTF-16, so 256
-                    // characters could need 512 bytes while only 256 are read back; longer names
-                    // come back cut short.
-                    Byte[] lName = new Byte[MAX_PATH];
+                    // cchTextMax counts characters and LVM_GETITEMW writes UTF-16, so the buffer
+                    // holds two bytes for each of the MAX_PATH characters.
+                    Byte[] lName = new Byte[MAX_PATH * 2];
                     LVITEM[] lItem = new LVITEM[1];
                     lItem[0].mask = LVIF_TEXT;
                     lItem[0].iItem = i;
                     lItem[0].iSubItem = 0;
-                    lItem[0].cchTextMax = lName.Length;
+                    lItem[0].cchTextMax = MAX_PATH;
                     // The text pointer lands right after the LVITEM in the remote page, e.g. base
-                    // + 60 with a 32-bit layout. The Int32 cast keeps only the low 32 bits of the
-                    // address.
-                    lItem[0].pszText = (IntPtr)((Int32)lRemoteBuffer + Marshal.SizeOf(typeof(LVITEM)));
+                    // + 60 with a 32-bit layout.
+                    lItem[0].pszText = IntPtr.Add(lRemoteBuffer, Marshal.SizeOf(typeof(LVITEM)));
 
-                    UInt32 lBytes = 0;
+                    UIntPtr lBytes = UIntPtr.Zero;
 
-                    // Passing an array pins it for the call; the item must be copied into the
-                    // remote page before the message asks the list view to fill it.
-                    WriteProcessMemory(lProcessHandle, lRemoteBuffer, Marshal.UnsafeAddrOfPinnedArrayElement(lItem, 0), Marshal.SizeOf(typeof(LVITEM)), ref lBytes);
+                    // Each array is pinned while native code holds its address, so the collector
+                    // cannot move it; the item must be copied into the remote page before the
+                    // message asks the list view to fill it.
+                    GCHandle lItemHandle = GCHandle.Alloc(lItem, GCHandleType.Pinned);
+                    WriteProcessMemory(lProcessHandle, lRemoteBuffer, lItemHandle.AddrOfPinnedObject(), Marshal.SizeOf(typeof(LVITEM)), ref lBytes);
+                    lItemHandle.Free();
 
-                    // The list view writes the item text into the remote buffer; the lParam again
-                    // carries only the low 32 bits of the address.
-                    SendMessage(lViewHandle, LVM_GETITEMW, i, lRemoteBuffer.ToInt32());
+                    // The list view writes the item text into the remote buffer.
+                    SendMessage(lViewHandle, LVM_GETITEMW, i, lRemoteBuffer);
 
-                    ReadProcessMemory(lProcessHandle, (IntPtr)((Int32)lRemoteBuffer + Marshal.SizeOf(typeof(LVITEM))), Marshal.UnsafeAddrOfPinnedArrayElement(lName, 0), lName.Length, ref lBytes);
-                    // lBytes is the count from the read just made, so the whole 256-byte buffer is
-                    // decoded and the trailing nulls are stripped on the next line.
-                    String lItemName = Encoding.Unicode.GetString(lName, 0, (Int32)lBytes);
-                    lItemName = lItemName.Replace('\0'.ToString(), "");
+                    GCHandle lNameHandle = GCHandle.Alloc(lName, GCHandleType.Pinned);
+                    ReadProcessMemory(lProcessHandle, IntPtr.Add(lRemoteBuffer, Marshal.SizeOf(typeof(LVITEM))), lNameHandle.AddrOfPinnedObject(), lName.Length, ref lBytes);
+                    lNameHandle.Free();
+                    // lBytes is the count from the read just made, so the whole buffer is decoded.
+                    // The name ends at its first null: what follows may be left in the remote
+                    // buffer from a longer name before it.
+                    String lItemName = Encoding.Unicode.GetString(lName, 0, (Int32)lBytes.ToUInt32());
+                    lItemName = lItemName.Split('\0')[0];
 
                     // The position overwrites the start of the same page, which is safe because
                     // the LVITEM is rewritten on the next pass.
-                    SendMessage(lViewHandle, LVM_GETITEMPOSITION, i, lRemoteBuffer.ToInt32());
+                    SendMessage(lViewHandle, LVM_GETITEMPOSITION, i, lRemoteBuffer);
                     Point[] lItemPoint = new Point[1];
-                    ReadProcessMemory(lProcessHandle, lRemoteBuffer, Marshal.UnsafeAddrOfPinnedArrayElement(lItemPoint, 0), Marshal.SizeOf(typeof(Point)), ref lBytes);
+                    GCHandle lPointHandle = GCHandle.Alloc(lItemPoint, GCHandleType.Pinned);
+                    ReadProcessMemory(lProcessHandle, lRemoteBuffer, lPointHandle.AddrOfPinnedObject(), Marshal.SizeOf(typeof(Point)), ref lBytes);
+                    lPointHandle.Free();
                     Point lPoint = lItemPoint[0];
 
                     ArrayList lFiles = new ArrayList();
@@ -289,10 +298,9 @@ namespace DiscMounter
                     for (Int32 j = 0; j < lFiles.Count; j++)
                     {
                         String lFile = (String)lFiles[j];
-                        // Matching is by substring, so a short name like "A" matches any icon text
-                        // that contains it; the first file in enumeration order wins and replaces
-                        // the displayed name.
-                        if (lItemName.Contains(Path.GetFileNameWithoutExtension(lFile)))
+                        // The icon text is the file's name, with its extension when the desktop
+                        // shows it; the displayed name is replaced by the name without it.
+                        if (lItemName == Path.GetFileNameWithoutExtension(lFile) || lItemName == Path.GetFileName(lFile))
                         {
                             lItemName = Path.GetFileNameWithoutExtension(lFile);
 
