@@ -1,9 +1,5 @@
 using System;
-using System.Drawing.Imaging;
-using System.Runtime.Serialization.Formatters.Binary;
-using System.Security.Cryptography;
 using System.Threading;
-using System.Xml.Serialization;
 using System.Windows.Forms;
 
 namespace DiscMounter
