@@ -444,8 +444,8 @@ namespace DiscMounter
                         WshShortcut shortcut = (WshShortcut)shell.CreateShortcut(Path.Combine(startup, "DiscMounter.lnk"));
 
                         shortcut.Description = "Automatically mount drives onto the desktop.";
-                        shortcut.TargetPath = Application.ExecutablePath.ToString();
-                        shortcut.WorkingDirectory = Path.GetDirectoryName(Application.ExecutablePath.ToString());
+                        shortcut.TargetPath = Application.ExecutablePath;
+                        shortcut.WorkingDirectory = Path.GetDirectoryName(Application.ExecutablePath);
                         shortcut.Arguments = "";
                         shortcut.Save();
                     }
@@ -473,7 +473,7 @@ namespace DiscMounter
 
                     if (this.autoStart_CheckBox.Checked)
                     {
-                        rk.SetValue("DiscMounter", Application.ExecutablePath.ToString());
+                        rk.SetValue("DiscMounter", Application.ExecutablePath);
                     }
                     else
                     {
