@@ -359,8 +359,7 @@ namespace DiscMounter
         public static Int32 GetDesktopIconsCount()
         {
             IntPtr lViewHandle = GetDesktopHandle();
-            Int32 lResult = SendMessage(lViewHandle, LVM_GETITEMCOUNT, 0, 0);
-            return lResult;
+            return SendMessage(lViewHandle, LVM_GETITEMCOUNT, 0, 0);
         }
 
         public static Icon GetIconImage(String file, IconSize iconSize)
