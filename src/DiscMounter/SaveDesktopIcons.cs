@@ -141,7 +141,7 @@ namespace DiscMounter
         public static extern Boolean CloseHandle(IntPtr handle);
 
         [DllImport("kernel32.dll")]
-        public static extern Boolean WriteProcessMemory(IntPtr hProcess, IntPtr lpBaseAddress, IntPtr lpBuffer, Int32 nSize, ref UIntPtr vNumberOfBytesRead);
+        public static extern Boolean WriteProcessMemory(IntPtr hProcess, IntPtr lpBaseAddress, IntPtr lpBuffer, Int32 nSize, ref UIntPtr vNumberOfBytesWritten);
 
         [DllImport("kernel32.dll")]
         public static extern Boolean ReadProcessMemory(IntPtr hProcess, IntPtr lpBaseAddress, IntPtr lpBuffer, Int32 nSize, ref UIntPtr vNumberOfBytesRead);
@@ -418,10 +418,10 @@ namespace DiscMounter
         }
 
         /// <summary>
-        /// Moves the desktop icons whose shortcut target is one of lTargets into one column at the
+        /// Moves the desktop icons whose shortcut target is one of targets into one column at the
         /// right edge of the primary screen's working area, from its top down.
         /// </summary>
-        public void MoveIconsToRight(StringCollection lTargets)
+        public void MoveIconsToRight(StringCollection targets)
         {
             IntPtr lViewHandle = GetDesktopHandle();
             Rectangle lWorkingRectangle = Screen.PrimaryScreen.WorkingArea;
@@ -446,7 +446,7 @@ namespace DiscMounter
                 // Lines are "index,name,target,x,y"; the target is counted from the end, since a
                 // name may hold a comma.
                 String[] lFields = lIcon.Split(',');
-                if (lTargets.Contains(lFields[lFields.Length - 3]))
+                if (targets.Contains(lFields[lFields.Length - 3]))
                 {
                     SendMessage(lViewHandle, LVM_SETITEMPOSITION, Int32.Parse(lFields[0]), lX | (lY << 16));
                     lY += lSpacing.Height;
